@@ -1,0 +1,40 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Net.Http;
+using Microsoft.AppCenter.Crashes;
+using Xamarin.Forms;
+
+namespace LanteVo.Converters
+{
+    public class ImageSourceConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            try
+            {
+                // The GUID query value makes each load a new URL, so a cached image cannot be
+                // reused.
+                var url = string.Format("{0}?qqq={1}", value, Guid.NewGuid().ToString());
+                var client = new HttpClient();
+                client.DefaultRequestHeaders.ExpectContinue = false;
+                // Convert is synchronous, so the download blocks until all bytes arrive.
+                byte[] bytes = client.GetByteArrayAsync(url).GetAwaiter().GetResult();
+                // The factory builds a new stream over the same bytes on every call, so the image
+                // can be decoded more than once.
+                return ImageSource.FromStream(() => { return new MemoryStream(bytes); });
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+                // On failure, the error is reported to App Center and the image is left empty.
+                return null;
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
