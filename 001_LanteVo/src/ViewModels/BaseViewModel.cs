@@ -9,6 +9,7 @@ using Plugin.Permissions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
+using Position = Xamarin.Forms.GoogleMaps.Position;
 
 namespace LanteVo.ViewModels
 {

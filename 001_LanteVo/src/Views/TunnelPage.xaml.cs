@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.Xaml;
 using static LanteVo.Helpers.Utils;
+using Distance = Xamarin.Forms.GoogleMaps.Distance;
 
 namespace LanteVo.Views
 {
