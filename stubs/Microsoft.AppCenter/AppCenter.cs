@@ -34,7 +34,7 @@ namespace Microsoft.AppCenter
         public static Task<Guid?> GetInstallIdAsync()
         {
             var name = Assembly.GetEntryAssembly()?.GetName().Name ?? "app";
-            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), name);
+            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), name);
             var path = Path.Combine(dir, "appcenter_install_id");
             if (!File.Exists(path))
             {

@@ -14,7 +14,7 @@ namespace Xamarin.Essentials
             {
                 var name = Assembly.GetEntryAssembly()?.GetName().Name ?? "app";
 
-                var root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                var root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
                 var dir = Path.Combine(root, name);
                 Directory.CreateDirectory(dir);
                 return dir;
