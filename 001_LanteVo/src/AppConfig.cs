@@ -54,6 +54,23 @@ namespace LanteVo
     {
         internal static readonly double map_zoom_level = 1;
 
+        /// <summary>
+        /// Base address of the data server, such as http://127.0.0.1:8080, read once from
+        /// LANTEVO_DATA_SERVER; unset, every request goes to the address as written.
+        /// </summary>
+        internal static readonly string DataServer = Environment.GetEnvironmentVariable("LANTEVO_DATA_SERVER");
+
+        /// <summary>
+        /// The address a request goes to: the same path and query on the data server when one is
+        /// set.
+        /// </summary>
+        public static string DataUrl(string url)
+        {
+            if (DataServer.IsNullOrEmpty())
+                return url;
+            return DataServer.TrimEnd('/') + new Uri(url).PathAndQuery;
+        }
+
         // Azure portal の [Access policies] (アクセス ポリシー) ブレードで作成したリスン ボタンの
         // 「接続文字列-プライマリ キー」を指定します。
         public static readonly string AndroidNotificationChannelName = "LanteVoPush";                     // since API 26 we have to create Chanel when first invoked our push service

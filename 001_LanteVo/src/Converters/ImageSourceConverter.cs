@@ -15,7 +15,7 @@ namespace LanteVo.Converters
             {
                 // The GUID query value makes each load a new URL, so a cached image cannot be
                 // reused.
-                var url = string.Format("{0}?qqq={1}", value, Guid.NewGuid().ToString());
+                var url = string.Format("{0}?qqq={1}", AppConfig.DataUrl(value as string), Guid.NewGuid().ToString());
                 var client = new HttpClient();
                 client.DefaultRequestHeaders.ExpectContinue = false;
                 // Convert is synchronous, so the download blocks until all bytes arrive.

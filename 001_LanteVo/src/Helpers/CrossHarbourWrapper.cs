@@ -23,7 +23,7 @@ namespace LanteVo.Helpers
             try
             {
                 // The qqq value is a new GUID on each call, so the URL never repeats.
-                var apiurl = string.Format("https://www.app-data.example/lantevo/tunels.json?qqq={0}", Guid.NewGuid().ToString());
+                var apiurl = AppConfig.DataUrl(string.Format("https://www.app-data.example/lantevo/tunels.json?qqq={0}", Guid.NewGuid().ToString()));
                 var httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.ExpectContinue = false;
                 var content = await httpClient.GetStringAsync(apiurl);

@@ -35,7 +35,7 @@ namespace LanteVo.ViewModels
                 var http = new HttpClient();
                 // The random GUID query string makes every request URL unique so a cached response
                 // is not returned.
-                var response = await http.GetStringAsync($"https://www.driving-data.example/lantevo/gas_price.json?{Guid.NewGuid().ToString()}");
+                var response = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/gas_price.json?{Guid.NewGuid().ToString()}"));
                 var prices = JsonConvert.DeserializeObject<GasPrices>(response);
                 this.prices = new ObservableCollection<Price>(prices.gas_price.prices);
                 OnPropertyChanged(nameof(GasPrices));
@@ -69,13 +69,13 @@ namespace LanteVo.ViewModels
                     return;
 
                 var http = new HttpClient();
-                var serverVersion = await http.GetStringAsync($"https://www.driving-data.example/lantevo/gas_stations_version.txt?q={Guid.NewGuid().ToString()}");
+                var serverVersion = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/gas_stations_version.txt?q={Guid.NewGuid().ToString()}"));
                 // Downloads only when the server answers with an integer that differs from the
                 // stored version string; the compare is by text, so "07" and "7" count as
                 // different.
                 if (int.TryParse(serverVersion, out int reuslt) && !serverVersion.Equals(App.Config.GasStationsVersion))
                 {
-                    var data = await http.GetStringAsync($"https://www.driving-data.example/lantevo/gas_stations.json?q={Guid.NewGuid().ToString()}");
+                    var data = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/gas_stations.json?q={Guid.NewGuid().ToString()}"));
                     App.Config.ReloadGasStations(serverVersion, data);
                 }
                 // The check time is recorded even when nothing was downloaded, but not when a

@@ -34,14 +34,14 @@ namespace LanteVo.ViewModels
                     return;
 
                 var http = new HttpClient();
-                string serverVersion = await http.GetStringAsync($"https://www.driving-data.example/lantevo/{type}_version.txt?{Guid.NewGuid().ToString()}");
+                string serverVersion = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/{type}_version.txt?{Guid.NewGuid().ToString()}"));
 
                 switch (type)
                 {
                     case "toilet":
                         if (int.TryParse(serverVersion, out int reuslt) && !serverVersion.Equals(App.Config.ToiletDataVersion))
                         {
-                            var data = await http.GetStringAsync($"https://www.driving-data.example/lantevo/{type}s.json?{Guid.NewGuid().ToString()}");
+                            var data = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/{type}s.json?{Guid.NewGuid().ToString()}"));
                             App.Config.ReloadToilets(serverVersion, data);
                         }
                         App.Config.LastToiletVersionCheck = DateTime.Now;
@@ -51,7 +51,7 @@ namespace LanteVo.ViewModels
                         {
                             // Meter data comes zipped and is extracted into app data; the JSON is
                             // read only after extraction and both files are removed afterwards.
-                            var data = await http.GetByteArrayAsync($"https://www.driving-data.example/lantevo/{type}s.zip?{Guid.NewGuid().ToString()}");
+                            var data = await http.GetByteArrayAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/{type}s.zip?{Guid.NewGuid().ToString()}"));
                             string filePath = Path.Combine(FileSystem.AppDataDirectory, "meters.zip");
                             string filePath2 = Path.Combine(FileSystem.AppDataDirectory, "meters.json");
                             File.WriteAllBytes(filePath, data);

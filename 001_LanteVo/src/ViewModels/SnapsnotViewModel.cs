@@ -40,10 +40,10 @@ namespace LanteVo.ViewModels
                     return;
 
                 var http = new HttpClient();
-                var serverVersion = await http.GetStringAsync($"https://www.driving-data.example/lantevo/snapshot_version.txt?q={Guid.NewGuid().ToString()}");
+                var serverVersion = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/snapshot_version.txt?q={Guid.NewGuid().ToString()}"));
                 if (int.TryParse(serverVersion, out int reuslt) && !serverVersion.Equals(App.Config.SnapshotsVersion))
                 {
-                    var data = await http.GetStringAsync($"https://www.driving-data.example/lantevo/snapshots.json?q={Guid.NewGuid().ToString()}");
+                    var data = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/snapshots.json?q={Guid.NewGuid().ToString()}"));
                     App.Config.ReloadSnapshots(serverVersion, data);
                 }
                 App.Config.LastSnapshotsVersionCheck = DateTime.Now;

@@ -31,7 +31,7 @@ namespace LanteVo.ViewModels
                 httpClient.DefaultRequestHeaders.ExpectContinue = false;
                 // A fresh GUID in the query makes every request URL unique, so no cached copy of
                 // the feed can be served.
-                var request = new HttpRequestMessage(HttpMethod.Get, string.Format(uri, Guid.NewGuid().ToString()));
+                var request = new HttpRequestMessage(HttpMethod.Get, AppConfig.DataUrl(string.Format(uri, Guid.NewGuid().ToString())));
                 var response = await httpClient.SendAsync(request);
                 var content = await response.Content.ReadAsStringAsync();
 
@@ -66,7 +66,7 @@ namespace LanteVo.ViewModels
                 }
 
                 httpClient.DefaultRequestHeaders.ExpectContinue = false;
-                var request = new HttpRequestMessage(HttpMethod.Get, uri);
+                var request = new HttpRequestMessage(HttpMethod.Get, AppConfig.DataUrl(uri));
                 var response = await httpClient.SendAsync(request);
                 var content = await response.Content.ReadAsStringAsync();
 
@@ -114,7 +114,7 @@ namespace LanteVo.ViewModels
                 }
 
                 httpClient.DefaultRequestHeaders.ExpectContinue = false;
-                var request = new HttpRequestMessage(HttpMethod.Get, uri);
+                var request = new HttpRequestMessage(HttpMethod.Get, AppConfig.DataUrl(uri));
                 var response = await httpClient.SendAsync(request);
                 var content = await response.Content.ReadAsStringAsync();
                 var forecastObject = JsonConvert.DeserializeObject<WeatherForecast>(content);
