@@ -24,13 +24,6 @@ namespace LanteVo.ViewModels
 
             var eastern = data.Estimations.Where(x => x.loc_id.StartsWith("H"));
             var western = data.Estimations.Where(x => x.loc_id.StartsWith("K"));
-            ToKL = new ObservableCollection<TunnelEstimate>();
-            Setup(ToKL, eastern, data);
-            OnPropertyChanged(nameof(ToKL));
-
-            ToHK = new ObservableCollection<TunnelEstimate>();
-            Setup(ToHK, western, data);
-            OnPropertyChanged(nameof(ToHK));
 
             // Tunnel labels are set here, so GetDescription must only be called after a refresh or
             // it prints null labels.
@@ -49,6 +42,14 @@ namespace LanteVo.ViewModels
             OnPropertyChanged(nameof(West));
             OnPropertyChanged(nameof(Eastern));
             OnPropertyChanged(nameof(Central));
+
+            ToKL = new ObservableCollection<TunnelEstimate>();
+            Setup(ToKL, eastern, data);
+            OnPropertyChanged(nameof(ToKL));
+
+            ToHK = new ObservableCollection<TunnelEstimate>();
+            Setup(ToHK, western, data);
+            OnPropertyChanged(nameof(ToHK));
         }
 
         /// <summary>
