@@ -14,10 +14,6 @@ namespace Plugin.Geolocator.Abstractions
 
     public class Position
     {
-        public Position()
-        {
-        }
-
         public Position(double latitude, double longitude)
         {
             Latitude = latitude;
@@ -27,17 +23,11 @@ namespace Plugin.Geolocator.Abstractions
         public double Latitude { get; set; }
 
         public double Longitude { get; set; }
-
-        // Metres.
-        public double Accuracy { get; set; }
-
-        public DateTimeOffset Timestamp { get; set; }
     }
 
     public enum GeolocationError
     {
         PositionUnavailable,
-        Unauthorized,
     }
 
     public class GeolocationException : Exception

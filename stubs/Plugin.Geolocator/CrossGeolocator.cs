@@ -28,7 +28,7 @@ namespace Plugin.Geolocator
                 return Task.FromException<Position>(new GeolocationException(GeolocationError.PositionUnavailable));
             }
 
-            return Task.FromResult(new Position(latitude, longitude) { Accuracy = DesiredAccuracy, Timestamp = DateTimeOffset.UtcNow });
+            return Task.FromResult(new Position(latitude, longitude));
         }
     }
 }

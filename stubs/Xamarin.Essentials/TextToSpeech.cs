@@ -10,8 +10,8 @@ namespace Xamarin.Essentials
     {
         static readonly Locale[] voices =
         {
-            new Locale("en", "US", "English (United States)", "en-US"),
-            new Locale("yue", "HK", "Cantonese (Hong Kong)", "yue-HK"),
+            new Locale("en", "US"),
+            new Locale("yue", "HK"),
         };
 
         public static Task<IEnumerable<Locale>> GetLocalesAsync() => Task.FromResult<IEnumerable<Locale>>(voices);
@@ -37,21 +37,15 @@ namespace Xamarin.Essentials
 
     public class Locale
     {
-        internal Locale(string language, string country, string name, string id)
+        internal Locale(string language, string country)
         {
             Language = language;
             Country = country;
-            Name = name;
-            Id = id;
         }
 
         public string Language { get; }
 
         public string Country { get; }
-
-        public string Name { get; }
-
-        public string Id { get; }
     }
 
     public class SpeechOptions
@@ -59,7 +53,5 @@ namespace Xamarin.Essentials
         public float? Pitch { get; set; }
 
         public Locale Locale { get; set; }
-
-        public float? Volume { get; set; }
     }
 }

@@ -2,68 +2,31 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Xamarin.Forms;
 
 namespace Xamarin.Forms.GoogleMaps
 {
     public class Map : View
     {
-        public static readonly BindableProperty SelectedPinProperty =
-            BindableProperty.Create(nameof(SelectedPin), typeof(Pin), typeof(Map), default(Pin), BindingMode.TwoWay);
-
-        public static readonly BindableProperty MyLocationEnabledProperty =
-            BindableProperty.Create(nameof(MyLocationEnabled), typeof(bool), typeof(Map), false);
-
-        public static readonly BindableProperty MapTypeProperty =
-            BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map), MapType.Street);
-
-        readonly ObservableCollection<Pin> pins = new ObservableCollection<Pin>();
-        MapSpan visibleRegion;
-
-        public Map()
-        {
-            UiSettings = new UiSettings();
-        }
-
         public event EventHandler<MapLongClickedEventArgs> MapLongClicked;
 
         public event EventHandler<InfoWindowClickedEventArgs> InfoWindowClicked;
 
         public event EventHandler<PinClickedEventArgs> PinClicked;
 
-        public IList<Pin> Pins => pins;
+        public IList<Pin> Pins { get; } = new ObservableCollection<Pin>();
 
-        public Pin SelectedPin
-        {
-            get => (Pin)GetValue(SelectedPinProperty);
-            set => SetValue(SelectedPinProperty, value);
-        }
+        public Pin SelectedPin { get; set; }
 
-        public bool MyLocationEnabled
-        {
-            get => (bool)GetValue(MyLocationEnabledProperty);
-            set => SetValue(MyLocationEnabledProperty, value);
-        }
+        public bool MyLocationEnabled { get; set; }
 
-        public MapType MapType
-        {
-            get => (MapType)GetValue(MapTypeProperty);
-            set => SetValue(MapTypeProperty, value);
-        }
+        public MapType MapType { get; set; }
 
-        public MapSpan VisibleRegion
-        {
-            get => visibleRegion;
-            private set
-            {
-                visibleRegion = value;
-                OnPropertyChanged();
-            }
-        }
+        // The region shown, as the last MoveToRegion left it.
+        public MapSpan VisibleRegion { get; private set; }
 
         public CameraUpdate InitialCameraUpdate { get; set; }
 
-        public UiSettings UiSettings { get; }
+        public UiSettings UiSettings { get; } = new UiSettings();
 
         public void MoveToRegion(MapSpan mapSpan, bool animate = true)
         {

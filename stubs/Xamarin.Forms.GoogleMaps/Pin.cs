@@ -1,44 +1,14 @@
-// Stand-in for the Xamarin.Forms.GoogleMaps package: a map marker whose label and address raise PropertyChanged so a renderer can follow them.
-using Xamarin.Forms;
-
+// Stand-in for the Xamarin.Forms.GoogleMaps package: a map marker.
 namespace Xamarin.Forms.GoogleMaps
 {
-    public class Pin : BindableObject
+    public class Pin
     {
-        public static readonly BindableProperty TypeProperty =
-            BindableProperty.Create(nameof(Type), typeof(PinType), typeof(Pin), PinType.Generic);
+        public PinType Type { get; set; }
 
-        public static readonly BindableProperty PositionProperty =
-            BindableProperty.Create(nameof(Position), typeof(Position), typeof(Pin), default(Position));
+        public Position Position { get; set; }
 
-        public static readonly BindableProperty LabelProperty =
-            BindableProperty.Create(nameof(Label), typeof(string), typeof(Pin), default(string));
+        public string Label { get; set; }
 
-        public static readonly BindableProperty AddressProperty =
-            BindableProperty.Create(nameof(Address), typeof(string), typeof(Pin), default(string));
-
-        public PinType Type
-        {
-            get => (PinType)GetValue(TypeProperty);
-            set => SetValue(TypeProperty, value);
-        }
-
-        public Position Position
-        {
-            get => (Position)GetValue(PositionProperty);
-            set => SetValue(PositionProperty, value);
-        }
-
-        public string Label
-        {
-            get => (string)GetValue(LabelProperty);
-            set => SetValue(LabelProperty, value);
-        }
-
-        public string Address
-        {
-            get => (string)GetValue(AddressProperty);
-            set => SetValue(AddressProperty, value);
-        }
+        public string Address { get; set; }
     }
 }
