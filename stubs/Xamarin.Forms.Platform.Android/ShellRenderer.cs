@@ -1,7 +1,6 @@
 // Stand-in for Xamarin.Forms' Android platform: the Shell renderer presents the shell's current page
 // and draws it as text, the screen of this stand-in.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -28,6 +29,8 @@ namespace LanteVo.Tests
 
         static readonly Process server;
 
+        static readonly System.Collections.Concurrent.ConcurrentQueue<string> serverLog = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
         static readonly StringBuilder output = new StringBuilder();
 
         static readonly TextWriter console = TextWriter.Synchronized(new StringWriter(output));
@@ -50,7 +53,7 @@ namespace LanteVo.Tests
             };
             server = Process.Start(start);
             server.OutputDataReceived += (s, e) => { };
-            server.ErrorDataReceived += (s, e) => { };
+            server.ErrorDataReceived += (s, e) => serverLog.Enqueue(e.Data);
             server.BeginOutputReadLine();
             server.BeginErrorReadLine();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
@@ -153,6 +156,14 @@ namespace LanteVo.Tests
         public static void PressToolbar(this Page page)
         {
             ((IMenuItemController)page.ToolbarItems[0]).Activate();
+        }
+
+        /// <summary>
+        /// How many requests the data server has answered for the path.
+        /// </summary>
+        public static int Requests(string path)
+        {
+            return serverLog.Count(line => line != null && line.Contains("GET /" + path + "?"));
         }
 
         public static void WriteData(string path, string text)

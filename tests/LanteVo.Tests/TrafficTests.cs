@@ -39,6 +39,11 @@ namespace LanteVo.Tests
             Assert.Equal("9", page.Find<Label>("kl_wh").Text);
             Assert.Equal("--", page.Find<Label>("kl_eh").Text);
             Assert.Equal(Color.Default, page.Find<Label>("kl_eh").TextColor);
+
+            Phone.WriteData("lantevo/tunels.json", System.IO.File.ReadAllText(System.IO.Path.Combine(Phone.DataFolder, "lantevo/tunels.json")).Replace("\"journey_data\": 7,", "\"journey_data\": 30,"));
+            page.PressToolbar();
+            Phone.Until(() => page.Find<Label>("hk_wh").Text == "30");
+            Assert.Equal("West: 30, Cross-Harbour: 21, East: 17", map.SelectedPin.Address);
         }
 
         [Fact]
@@ -71,6 +76,9 @@ namespace LanteVo.Tests
             var screen = device.Draw();
             Assert.Contains("- Image: loaded | Cross-Harbour Tunnel Hung Hom Toll Plaza", screen);
             Assert.Contains("- Image: loaded | Nathan Road near Argyle Street", screen);
+            var loads = Phone.Requests("lantevo/cameras/K502F.png");
+            detail.PressToolbar();
+            Phone.Until(() => Phone.Requests("lantevo/cameras/K502F.png") == loads + 1);
 
             var map = detail.Find<Map>("map");
             Assert.Equal(2, map.Pins.Count);
