@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms' Android platform: Forms.Init installs the platform services, with the
-// calling thread as the main thread, and registers the [ExportRenderer] handlers and dependencies.
+// calling thread, whose looper the OS prepared, as the main thread, and registers the
+// [ExportRenderer] handlers and dependencies.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -18,9 +19,6 @@ namespace Xamarin.Forms
     {
         public static void Init(Context activity, Bundle bundle)
         {
-            if (Looper.MainLooper == null || Looper.MainLooper.Thread != Thread.CurrentThread)
-                Looper.PrepareMainLooper();
-
             Device.PlatformServices = new AndroidPlatformServices(Looper.MainLooper);
             DependencyService.Register<ISystemResourcesProvider, AndroidSystemResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
@@ -99,8 +97,6 @@ namespace Xamarin.Forms
                 case NamedSize.Large:
                 case NamedSize.Title:
                     return 22;
-                case NamedSize.Header:
-                    return 14;
                 default:
                     return 14;
             }
