@@ -1,5 +1,6 @@
 // Stand-in for Android's launcher (the OS's part): starts the MainLauncher activity of LanteVo.Droid
-// on this thread, which becomes the main thread, and passes on what the user does.
+// on this thread, which becomes the main thread, and passes on what the user does: routes, the
+// buttons of alerts and action sheets, and taps, double taps, long presses and pulls on the screen.
 using System;
 using System.IO;
 using System.Linq;
@@ -47,14 +48,26 @@ namespace Android.Launcher
         }
 
         /// <summary>
-        /// A route such as //driving/fuel/gas navigates there; any other text presses that button
-        /// of the shown alert or action sheet.
+        /// A route such as //driving/fuel/gas navigates there; "pull" pulls the shown list down;
+        /// "double TEXT" taps the text twice in quick succession and "hold TEXT" long-presses it, or
+        /// the map at "hold lat,lon"; any other text presses that button of the shown alert or action
+        /// sheet, else taps the first drawn line that contains it.
         /// </summary>
         public void Enter(string line)
         {
+            var screen = (ShellRenderer)Activity.ContentView;
+            bool done = true;
             if (line.StartsWith("//"))
                 Navigate(line);
-            else if (!Activity.PressAlertButton(line) && !UserDialogs.Instance.Choose(line))
+            else if (line == "pull")
+                done = screen.Pull();
+            else if (line.StartsWith("double "))
+                done = screen.Tap(line.Substring(7)) && screen.Tap(line.Substring(7));
+            else if (line.StartsWith("hold "))
+                done = screen.Hold(line.Substring(5));
+            else
+                done = Activity.PressAlertButton(line) || UserDialogs.Instance.Choose(line) || screen.Tap(line);
+            if (!done)
                 Console.WriteLine("Nothing to press: {0}", line);
             Settle();
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Xam.Plugin.TabView package: a row of tab headers above the selected tab's view; every tab shares the control's BindingContext.
+// Stand-in for the Xam.Plugin.TabView package: a row of tab headers above the selected tab's view, where tapping a header selects its tab; every tab shares the control's BindingContext.
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 
@@ -44,11 +44,13 @@ namespace Xam.Plugin.TabView
             headers.Children.Clear();
             for (int i = 0; i < ItemSource.Count; i++)
             {
+                var tab = i;
                 headers.Children.Add(new Label
                 {
                     Text = ItemSource[i].HeaderText,
                     FontSize = HeaderTabTextFontSize,
                     FontAttributes = i == index ? FontAttributes.Bold : FontAttributes.None,
+                    GestureRecognizers = { new TapGestureRecognizer { Command = new Command(() => Select(tab)) } },
                 });
             }
             selected.Content = ItemSource[index].Content;

@@ -1,5 +1,6 @@
-// Stand-in for Xamarin.Forms' Android platform: the Shell renderer presents the shell's current page
-// and draws it as text, the screen of this stand-in.
+// Stand-in for Xamarin.Forms' Android platform: the Shell renderer presents the shell's current page,
+// draws it as text, the screen of this stand-in, and turns a touch on a drawn line into the event
+// that the line's element gets from its Android renderer.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,6 +16,9 @@ namespace Xamarin.Forms.Platform.Android
     public class ShellRenderer : FrameLayout
     {
         readonly Dictionary<object, View> realizedItems = new Dictionary<object, View>();
+
+        // The list row whose context actions are shown after a long press on it.
+        Cell held;
 
         public ShellRenderer(Context context) : base(context)
         {
@@ -61,7 +65,10 @@ namespace Xamarin.Forms.Platform.Android
                 ? section.Stack[section.Stack.Count - 1]
                 : ((IShellContentController)content).GetOrCreateContent();
             if (page != CurrentPage)
+            {
                 realizedItems.Clear();
+                held = null;
+            }
             CurrentPage = page;
             page.IsPlatformEnabled = true;
             page.SendAppearing();
@@ -83,40 +90,114 @@ namespace Xamarin.Forms.Platform.Android
                 return;
 
             screen.WriteLine("==== {0} ====", page.Title ?? Element.CurrentItem.CurrentItem.CurrentItem.Title);
-            if (page.ToolbarItems.Count > 0)
-                screen.WriteLine(string.Join(" ", page.ToolbarItems.Select(t => "[" + t.Text + "]")));
             foreach (var line in Lines(page))
-                screen.WriteLine(line);
+                screen.WriteLine(line.Text);
             screen.WriteLine("====");
         }
 
-        IEnumerable<string> Lines(Element element)
+        /// <summary>
+        /// Taps the first drawn line, the title aside, that contains the text; false when none does.
+        /// </summary>
+        public bool Tap(string text)
+        {
+            var line = Find(text);
+            held = null;
+            if (line == null)
+                return false;
+
+            line.Tap(text);
+            return true;
+        }
+
+        /// <summary>
+        /// Long-presses the shown map at "lat,lon", else the first drawn line that contains the text.
+        /// </summary>
+        public bool Hold(string text)
+        {
+            var point = text.Split(',');
+            if (point.Length == 2 && double.TryParse(point[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
+                && double.TryParse(point[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lon))
+            {
+                var map = Shown<Map>(CurrentPage).FirstOrDefault();
+                map?.SendMapLongClicked(new Position(lat, lon));
+                return map != null;
+            }
+
+            var line = Find(text);
+            held = null;
+            line?.Hold?.Invoke();
+            return line != null;
+        }
+
+        /// <summary>
+        /// Pulls the shown list that allows it down to refresh; false when there is none.
+        /// </summary>
+        public bool Pull()
+        {
+            var list = Shown<ListView>(CurrentPage).FirstOrDefault(l => l.IsPullToRefreshEnabled);
+            ((IListViewController)list)?.SendRefreshing();
+            return list != null;
+        }
+
+        Line Find(string text)
+        {
+            return CurrentPage == null ? null : Lines(CurrentPage).FirstOrDefault(l => l.Text.Contains(text));
+        }
+
+        static IEnumerable<T> Shown<T>(Element element) where T : Element
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                yield break;
+            if (element is T found)
+                yield return found;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                foreach (var inner in Shown<T>(child))
+                    yield return inner;
+        }
+
+        IEnumerable<Line> Lines(Element element)
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 yield break;
 
             switch (element)
             {
+                case Page page:
+                    if (page.ToolbarItems.Count > 0)
+                        yield return new Line(string.Join(" ", page.ToolbarItems.Select(t => "[" + t.Text + "]")), typed =>
+                        {
+                            (page.ToolbarItems.FirstOrDefault(t => ("[" + t.Text + "]").Contains(typed)) as IMenuItemController)?.Activate();
+                            return true;
+                        });
+                    break;
                 case Label label:
                     var text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
                     if (!string.IsNullOrEmpty(text))
-                        yield return label.TextColor == Color.Default ? text : text + " (" + label.TextColor.ToHex() + ")";
+                        yield return new Line(label.TextColor == Color.Default ? text : text + " (" + label.TextColor.ToHex() + ")", typed => TapLabel(label, typed));
                     yield break;
                 case Button button:
-                    yield return "[" + button.Text + "]";
+                    yield return new Line("[" + button.Text + "]", typed =>
+                    {
+                        ((IButtonController)button).SendClicked();
+                        return true;
+                    });
                     yield break;
                 case Switch toggle:
-                    yield return "Switch " + (toggle.ClassId ?? string.Empty) + (toggle.IsToggled ? " [on]" : " [off]");
+                    yield return new Line("Switch " + (toggle.ClassId ?? string.Empty) + (toggle.IsToggled ? " [on]" : " [off]"), typed =>
+                    {
+                        toggle.IsToggled = !toggle.IsToggled;
+                        return true;
+                    });
                     yield break;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
-                        yield return "(loading)";
+                        yield return new Line("(loading)");
                     yield break;
                 case Image image:
-                    yield return "Image: " + (image.Source == null ? "none" : image.Source is FileImageSource file ? file.File : "loaded");
+                    yield return new Line("Image: " + (image.Source == null ? "none" : image.Source is FileImageSource file ? file.File : "loaded"));
                     yield break;
                 case WebView web:
-                    yield return "WebView: " + (web.Source as UrlWebViewSource)?.Url;
+                    yield return new Line("WebView: " + (web.Source as UrlWebViewSource)?.Url);
                     yield break;
                 case Map map:
                     foreach (var line in MapLines(map))
@@ -126,12 +207,27 @@ namespace Xamarin.Forms.Platform.Android
                     if (list.Header is View header)
                         foreach (var line in Lines(header))
                             yield return line;
+                    var index = 0;
                     foreach (var cell in list.TemplatedItems)
-                        yield return "- " + string.Join(" | ", CellLines(cell));
+                    {
+                        var row = index++;
+                        yield return Row(CellLines(cell).ToList(), () => list.NotifyRowTapped(row, cell), () => held = cell);
+                        if (cell == held)
+                            foreach (var action in cell.ContextActions)
+                                yield return new Line("  [" + action.Text + "]", typed =>
+                                {
+                                    ((IMenuItemController)action).Activate();
+                                    return true;
+                                });
+                    }
                     yield break;
                 case ItemsView items:
                     foreach (var item in items.ItemsSource ?? new object[0])
-                        yield return "- " + string.Join(" | ", Lines(Realize(items, item)));
+                        yield return Row(Lines(Realize(items, item)).ToList(), () =>
+                        {
+                            if (items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None)
+                                selectable.SelectedItem = item;
+                        });
                     yield break;
             }
 
@@ -140,13 +236,39 @@ namespace Xamarin.Forms.Platform.Android
                     yield return line;
         }
 
-        IEnumerable<string> CellLines(Cell cell)
+        IEnumerable<Line> CellLines(Cell cell)
         {
             if (cell is TextCell textCell)
-                return new[] { textCell.Text };
+                return new[] { new Line(textCell.Text) };
             if (cell is ViewCell viewCell)
                 return Lines(viewCell.View);
-            return new string[0];
+            return new Line[0];
+        }
+
+        /// <summary>
+        /// A row drawn on one line: a tap goes to the part that takes it, such as a link, else to the row.
+        /// </summary>
+        static Line Row(List<Line> parts, Action tap, Action hold = null)
+        {
+            return new Line("- " + string.Join(" | ", parts.Select(p => p.Text)), typed =>
+            {
+                if (!parts.Any(p => p.Tap(typed)))
+                    tap();
+                return true;
+            }, hold);
+        }
+
+        /// <summary>
+        /// Taps the label's span whose whole text was typed, where that span has a tap gesture, else
+        /// the label's own tap gestures; false when neither has one.
+        /// </summary>
+        static bool TapLabel(Label label, string typed)
+        {
+            var span = label.FormattedText?.Spans.FirstOrDefault(s => s.Text == typed && s.GestureRecognizers.Count > 0);
+            var taps = (span?.GestureRecognizers ?? label.GestureRecognizers).OfType<TapGestureRecognizer>().ToList();
+            foreach (var tap in taps)
+                tap.SendTapped(label);
+            return taps.Count > 0;
         }
 
         /// <summary>
@@ -164,14 +286,44 @@ namespace Xamarin.Forms.Platform.Android
             return view;
         }
 
-        IEnumerable<string> MapLines(Map map)
+        IEnumerable<Line> MapLines(Map map)
         {
             var region = map.VisibleRegion;
             if (region != null)
-                yield return string.Format(CultureInfo.InvariantCulture, "Map: {0:F5},{1:F5} within {2:F1} mi",
-                    region.Center.Latitude, region.Center.Longitude, region.Radius.Miles);
+                yield return new Line(string.Format(CultureInfo.InvariantCulture, "Map: {0:F5},{1:F5} within {2:F1} mi",
+                    region.Center.Latitude, region.Center.Longitude, region.Radius.Miles));
             foreach (var pin in map.Pins)
-                yield return (pin == map.SelectedPin ? "  > " : "  * ") + pin.Label + (string.IsNullOrEmpty(pin.Address) ? string.Empty : " - " + pin.Address);
+            {
+                var selected = pin == map.SelectedPin;
+                yield return new Line((selected ? "  > " : "  * ") + pin.Label + (string.IsNullOrEmpty(pin.Address) ? string.Empty : " - " + pin.Address), typed =>
+                {
+                    if (selected)
+                        map.SendInfoWindowClicked(pin);
+                    else
+                        map.SendPinClicked(pin);
+                    return true;
+                });
+            }
+        }
+
+        /// <summary>
+        /// A drawn line and what a touch on it raises: Tap gets the typed text and says whether the
+        /// line's element took the tap; Hold is the long press, where the element has one.
+        /// </summary>
+        class Line
+        {
+            public Line(string text, Func<string, bool> tap = null, Action hold = null)
+            {
+                Text = text;
+                Tap = tap ?? (typed => false);
+                Hold = hold;
+            }
+
+            public string Text { get; }
+
+            public Func<string, bool> Tap { get; }
+
+            public Action Hold { get; }
         }
     }
 }
