@@ -36,7 +36,7 @@ namespace LanteVo.Tests
             Phone.Until(() => vm.GasStations != null);
 
             Assert.Equal(new[] { "shell", "caltex", "petrochina", "esso", "sinopec" }, vm.GasStations.Select(s => s.Subtype));
-            Assert.Equal(5, page.Find<Map>("map").Pins.Count);
+            Phone.Until(() => page.Find<Map>("map").Pins.Count == 5);
 
             page.Find<Switch>("sShell").IsToggled = false;
             Phone.Until(() => vm.GasStations.Count == 4);
