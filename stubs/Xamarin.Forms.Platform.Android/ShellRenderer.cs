@@ -176,18 +176,10 @@ namespace Xamarin.Forms.Platform.Android
                         yield return new Line(label.TextColor == Color.Default ? text : text + " (" + label.TextColor.ToHex() + ")", typed => TapLabel(label, typed));
                     yield break;
                 case Button button:
-                    yield return new Line("[" + button.Text + "]", typed =>
-                    {
-                        ((IButtonController)button).SendClicked();
-                        return true;
-                    });
+                    yield return new Line("[" + button.Text + "]", () => ((IButtonController)button).SendClicked());
                     yield break;
                 case Switch toggle:
-                    yield return new Line("Switch " + (toggle.ClassId ?? string.Empty) + (toggle.IsToggled ? " [on]" : " [off]"), typed =>
-                    {
-                        toggle.IsToggled = !toggle.IsToggled;
-                        return true;
-                    });
+                    yield return new Line("Switch " + (toggle.ClassId ?? string.Empty) + (toggle.IsToggled ? " [on]" : " [off]"), () => toggle.IsToggled = !toggle.IsToggled);
                     yield break;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -214,11 +206,7 @@ namespace Xamarin.Forms.Platform.Android
                         yield return Row(CellLines(cell).ToList(), () => list.NotifyRowTapped(row, cell), () => held = cell);
                         if (cell == held)
                             foreach (var action in cell.ContextActions)
-                                yield return new Line("  [" + action.Text + "]", typed =>
-                                {
-                                    ((IMenuItemController)action).Activate();
-                                    return true;
-                                });
+                                yield return new Line("  [" + action.Text + "]", () => ((IMenuItemController)action).Activate());
                     }
                     yield break;
                 case ItemsView items:
@@ -295,14 +283,8 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var pin in map.Pins)
             {
                 var selected = pin == map.SelectedPin;
-                yield return new Line((selected ? "  > " : "  * ") + pin.Label + (string.IsNullOrEmpty(pin.Address) ? string.Empty : " - " + pin.Address), typed =>
-                {
-                    if (selected)
-                        map.SendInfoWindowClicked(pin);
-                    else
-                        map.SendPinClicked(pin);
-                    return true;
-                });
+                yield return new Line((selected ? "  > " : "  * ") + pin.Label + (string.IsNullOrEmpty(pin.Address) ? string.Empty : " - " + pin.Address),
+                    selected ? (Action)(() => map.SendInfoWindowClicked(pin)) : () => map.SendPinClicked(pin));
             }
         }
 
@@ -317,6 +299,15 @@ namespace Xamarin.Forms.Platform.Android
                 Text = text;
                 Tap = tap ?? (typed => false);
                 Hold = hold;
+            }
+
+            // A line whose element always takes the tap.
+            public Line(string text, Action tap) : this(text, typed =>
+            {
+                tap();
+                return true;
+            })
+            {
             }
 
             public string Text { get; }
