@@ -214,15 +214,16 @@ namespace LanteVo
 
         public void ReloadToilets(string version, string json)
         {
+            // Parsed first, so a payload that is not a list throws before the file or the version
+            // changes, and the old list, file and version stay as they were.
+            toilets = JsonConvert.DeserializeObject<List<Place>>(json);
             // The third argument names a Preferences sharing bucket, so each list lives apart from
             // the default store; the constructor must read back with the same "toilets.json" name
             // or it sees nothing.
             Preferences.Set("Toilets", json, "toilets.json");
             // Version is written after the JSON is stored, so a stored version never outruns the
-            // stored list; if deserialization below throws, the file and version are already
-            // updated while the in-memory list stays old.
+            // stored list.
             ToiletDataVersion = version;
-            toilets = JsonConvert.DeserializeObject<List<Place>>(json);
         }
 
 
@@ -245,9 +246,9 @@ namespace LanteVo
         /// </summary>
         public void ReloadMeters(string version, string json)
         {
+            meters = JsonConvert.DeserializeObject<List<Place>>(json);
             Preferences.Set("Meters", json, "meters.json");
             MeterDataVersion = version;
-            meters = JsonConvert.DeserializeObject<List<Place>>(json);
         }
 
 
@@ -345,9 +346,9 @@ namespace LanteVo
         /// </summary>
         public void ReloadGasStations(string version, string json)
         {
+            gas = JsonConvert.DeserializeObject<List<GasStation>>(json);
             Preferences.Set("GasStations", json, "gas_stations.json");
             GasStationsVersion = version;
-            gas = JsonConvert.DeserializeObject<List<GasStation>>(json);
         }
 
 
@@ -382,9 +383,9 @@ namespace LanteVo
         /// </summary>
         public void ReloadSnapshots(string version, string json)
         {
+            snaps = JsonConvert.DeserializeObject<List<Snapshot>>(json);
             Preferences.Set("Snapshots", json, "snapshots.json");
             SnapshotsVersion = version;
-            snaps = JsonConvert.DeserializeObject<List<Snapshot>>(json);
         }
 
     }

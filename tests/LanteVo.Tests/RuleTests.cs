@@ -107,6 +107,13 @@ namespace LanteVo.Tests
             Run(new PlaceViewModel().CheckDataVersion("toilet"));
             Assert.Equal("01", App.Config.ToiletDataVersion);
             Assert.Equal(6, App.Config.Toilets.Count);
+
+            App.Config.LastToiletVersionCheck = DateTime.Now.AddHours(-25);
+            Phone.WriteData("lantevo/toilet_version.txt", "2");
+            Phone.WriteData("lantevo/toilets.json", "<html>503 Service Unavailable</html>");
+            Run(new PlaceViewModel().CheckDataVersion("toilet"));
+            Assert.Equal("01", App.Config.ToiletDataVersion);
+            Assert.Equal(6, new AppConfig().Toilets.Count);
         }
 
         [Fact]
