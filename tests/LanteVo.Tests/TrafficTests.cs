@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using LanteVo.Data;
 using LanteVo.ViewModels;
@@ -44,6 +46,11 @@ namespace LanteVo.Tests
             page.PressToolbar();
             Phone.Until(() => page.Find<Label>("hk_wh").Text == "30");
             Assert.Equal("West: 30, Cross-Harbour: 21, East: 17", map.SelectedPin.Address);
+
+            Phone.WriteData("lantevo/tunels.json", File.ReadAllText(Path.Combine(Phone.DataFolder, "lantevo/tunels.json")).Replace("\"Estimations\": [", "\"Estimations\": [{ \"loc_id\": \"H0\", \"data\": [] },"));
+            page.PressToolbar();
+            Phone.Until(() => vm.ToKL.Count == 4);
+            Assert.Equal(new[] { null, "H1", "H2", "H3" }, vm.ToKL.Select(x => x.Id));
         }
 
         [Fact]

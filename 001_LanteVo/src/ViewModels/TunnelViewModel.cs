@@ -83,7 +83,7 @@ namespace LanteVo.ViewModels
                 var loc = e.Locations.FirstOrDefault(x => x.loc_id.Equals(item.loc_id));
                 if (loc != null)
                 {
-                    var dup = list.FirstOrDefault(x => x.Id.Equals(loc.loc_id));
+                    var dup = list.FirstOrDefault(x => loc.loc_id.Equals(x.Id));
                     if (dup != null)
                         continue;
 
