@@ -72,15 +72,33 @@ namespace LanteVo.Tests
             Phone.Until(() => vm.GroupedSnapshots != null);
             Assert.Equal(new[] { "Hong Kong Island", "Kowloon", "New Territories" }, vm.GroupedSnapshots.Select(g => g.Key));
 
-            page.Find<ListView>().NotifyRowTapped(1);
-            Phone.Until(() => device.Screen() is SnapshotDetailPage);
-            var detail = device.Screen();
-            var detailVm = (SnapsnotViewModel)detail.BindingContext;
-            Phone.Until(() => detailVm.Snapshots != null);
+            // One camera's image stalls on the network: its file is a pipe that nothing writes to.
+            var image = Path.Combine(Phone.DataFolder, "lantevo/cameras/K502F.png");
+            var bytes = File.ReadAllBytes(image);
+            File.Delete(image);
+            Process.Start("mkfifo", image).WaitForExit();
+            var watch = Stopwatch.StartNew();
+            Page detail;
+            SnapsnotViewModel detailVm;
+            string screen;
+            try
+            {
+                page.Find<ListView>().NotifyRowTapped(1);
+                Phone.Until(() => device.Screen() is SnapshotDetailPage);
+                detail = device.Screen();
+                detailVm = (SnapsnotViewModel)detail.BindingContext;
+                Phone.Until(() => detailVm.Snapshots != null);
+                screen = device.Draw();
+            }
+            finally
+            {
+                File.Delete(image);
+                File.WriteAllBytes(image, bytes);
+            }
+            Assert.True(watch.Elapsed.TotalSeconds < 5, "the cameras waited for an image");
 
             Assert.Equal("Kowloon", detail.Title);
             Assert.Equal(new[] { "K502F", "K109F" }, detailVm.Snapshots.Select(s => s.Key));
-            var screen = device.Draw();
             Assert.Contains("- Image: loaded | Cross-Harbour Tunnel Hung Hom Toll Plaza", screen);
             Assert.Contains("- Image: loaded | Nathan Road near Argyle Street", screen);
             var loads = Phone.Requests("lantevo/cameras/K502F.png");

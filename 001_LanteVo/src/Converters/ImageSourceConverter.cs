@@ -18,11 +18,18 @@ namespace LanteVo.Converters
                 var url = string.Format("{0}?qqq={1}", AppConfig.DataUrl(value as string), Guid.NewGuid().ToString());
                 var client = new HttpClient();
                 client.DefaultRequestHeaders.ExpectContinue = false;
-                // Convert is synchronous, so the download blocks until all bytes arrive.
-                byte[] bytes = client.GetByteArrayAsync(url).GetAwaiter().GetResult();
-                // The factory builds a new stream over the same bytes on every call, so the image
-                // can be decoded more than once.
-                return ImageSource.FromStream(() => { return new MemoryStream(bytes); });
+                // The download goes on after Convert returns, so a slow network never holds the
+                // main thread; when it ends the client is released and a failure reported.
+                var bytes = client.GetByteArrayAsync(url);
+                bytes.ContinueWith(t =>
+                {
+                    client.Dispose();
+                    if (t.IsFaulted)
+                        Crashes.TrackError(t.Exception.InnerException);
+                });
+                // The factory waits for the download and builds a new stream over the same bytes
+                // on every call, so the image can be decoded more than once.
+                return ImageSource.FromStream(async token => (Stream)new MemoryStream(await bytes));
             }
             catch (Exception ex)
             {
