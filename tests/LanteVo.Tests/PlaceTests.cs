@@ -37,14 +37,18 @@ namespace LanteVo.Tests
             Assert.Equal("Kowloon Park Public Toilet", vm.Places.Single().LocalTitle);
             map.SendInfoWindowClicked(map.Pins[0]);
             Phone.Until(() => Xamarin.Essentials.Map.LastOpened.EndsWith("(Kowloon Park Public Toilet)"));
+
+            map.SendMapLongClicked(new Position(22.3007, 114.17));
+            Assert.Equal("0m", vm.Places.Single().LocalDistince);
         }
 
         [Fact]
-        public void MeterParkingIsUnpackedFromItsZipAndTheZipRemoved()
+        public void MeterParkingIsUnpackedFromItsZipOverALeftoverFileAndBothRemoved()
         {
             var device = Phone.Start();
             App.Config.MeterDataVersion = "";
             App.Config.LastMeterVersionCheck = System.DateTime.MinValue;
+            File.WriteAllText(Path.Combine(FileSystem.AppDataDirectory, "meters.json"), "[]");
             var page = device.Open<MeterPage>("//driving/meter");
             var vm = (PlaceViewModel)page.BindingContext;
             Phone.Until(() => vm.Places != null);

@@ -56,7 +56,8 @@ namespace LanteVo.ViewModels
                             string filePath2 = Path.Combine(FileSystem.AppDataDirectory, "meters.json");
                             File.WriteAllBytes(filePath, data);
                             // ExtractToDirectory throws if meters.json already exists, so a
-                            // leftover file from an interrupted run fails the update.
+                            // leftover file from an interrupted run is removed first.
+                            File.Delete(filePath2);
                             ZipFile.ExtractToDirectory(filePath, FileSystem.AppDataDirectory);
                             string json = File.ReadAllText(filePath2, Encoding.UTF8);
 
