@@ -192,6 +192,8 @@ namespace LanteVo.Views
             }
             catch (Exception ex)
             {
+                // A failed speech clears the token too, so the next tap speaks again.
+                cancelToken = null;
                 vm.ErrorHandling(ex);
             }
 
