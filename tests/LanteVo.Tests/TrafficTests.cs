@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -72,11 +73,13 @@ namespace LanteVo.Tests
             Phone.Until(() => vm.GroupedSnapshots != null);
             Assert.Equal(new[] { "Hong Kong Island", "Kowloon", "New Territories" }, vm.GroupedSnapshots.Select(g => g.Key));
 
-            // One camera's image stalls on the network: its file is a pipe that nothing writes to.
+            // One camera's image stalls on the network: its file is a pipe that the test writes
+            // to once the cameras show.
             var image = Path.Combine(Phone.DataFolder, "lantevo/cameras/K502F.png");
             var bytes = File.ReadAllBytes(image);
             File.Delete(image);
             Process.Start("mkfifo", image).WaitForExit();
+            var stalled = Phone.Requests("lantevo/cameras/K502F.png");
             var watch = Stopwatch.StartNew();
             Page detail;
             SnapsnotViewModel detailVm;
@@ -92,10 +95,12 @@ namespace LanteVo.Tests
             }
             finally
             {
+                System.Threading.Tasks.Task.Run(() => File.WriteAllBytes(image, bytes)).Wait(TimeSpan.FromSeconds(10));
                 File.Delete(image);
                 File.WriteAllBytes(image, bytes);
             }
             Assert.True(watch.Elapsed.TotalSeconds < 5, "the cameras waited for an image");
+            Phone.Until(() => Phone.Requests("lantevo/cameras/K502F.png") == stalled + 1);
 
             Assert.Equal("Kowloon", detail.Title);
             Assert.Equal(new[] { "K502F", "K109F" }, detailVm.Snapshots.Select(s => s.Key));
