@@ -75,7 +75,7 @@ namespace Android.Runtime
     public static class ResourceIdManager
     {
         /// <summary>
-        /// The ids in Resource.Designer.cs are already final here, so there is nothing to update.
+        /// The ids in the app's Resource class are already final here, so there is nothing to update.
         /// </summary>
         public static void UpdateIdValues()
         {
