@@ -84,8 +84,7 @@ namespace LanteVo.Droid.DependencyServices
 
                 // TryAdd returns false when another thread cached the same locale first, so the
                 // analytics event is sent once per locale per instance.
-                bool result = _cache.TryAdd(androidLocale.ToString(), ci);
-                if (result)
+                if (_cache.TryAdd(androidLocale.ToString(), ci))
                 {
                     Analytics.TrackEvent(string.Format("ANDROID_LOCALE_{0}", androidLocale.ToString()));
                 }

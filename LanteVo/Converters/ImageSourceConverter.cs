@@ -29,7 +29,7 @@ namespace LanteVo.Converters
                 });
                 // The factory waits for the download and builds a new stream over the same bytes
                 // on every call, so the image can be decoded more than once.
-                return ImageSource.FromStream(async token => (Stream)new MemoryStream(await bytes));
+                return ImageSource.FromStream(async token => new MemoryStream(await bytes));
             }
             catch (Exception ex)
             {

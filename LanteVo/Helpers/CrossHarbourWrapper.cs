@@ -27,8 +27,7 @@ namespace LanteVo.Helpers
                 var httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.ExpectContinue = false;
                 var content = await httpClient.GetStringAsync(apiurl);
-                var estimation = JsonConvert.DeserializeObject<CrossTunnelEstimation>(content);
-                return estimation;
+                return JsonConvert.DeserializeObject<CrossTunnelEstimation>(content);
             }
             catch (Exception ex)
             {

@@ -50,7 +50,7 @@ namespace LanteVo.ViewModels
                     var address = await DependencyService.Get<IReverseGeocode>().ReverseGeoCodeLatLonAsync(myPosition.Latitude, myPosition.Longitude);
                     // Any country code other than "HK" pins all later positions to the fallback
                     // point.
-                    isInHK = address.Country.Equals("HK") ? true : false;
+                    isInHK = address.Country.Equals("HK");
                     if(isInHK == false)
                         return new Position(22.281979, 114.158238);
                 }

@@ -73,7 +73,7 @@ namespace LanteVo.ViewModels
                 // Downloads only when the server answers with an integer that differs from the
                 // stored version string; the compare is by text, so "07" and "7" count as
                 // different.
-                if (int.TryParse(serverVersion, out int reuslt) && !serverVersion.Equals(App.Config.GasStationsVersion))
+                if (int.TryParse(serverVersion, out _) && !serverVersion.Equals(App.Config.GasStationsVersion))
                 {
                     var data = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/gas_stations.json?q={Guid.NewGuid().ToString()}"));
                     App.Config.ReloadGasStations(serverVersion, data);

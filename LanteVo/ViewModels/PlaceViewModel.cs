@@ -39,7 +39,7 @@ namespace LanteVo.ViewModels
                 switch (type)
                 {
                     case "toilet":
-                        if (int.TryParse(serverVersion, out int reuslt) && !serverVersion.Equals(App.Config.ToiletDataVersion))
+                        if (int.TryParse(serverVersion, out _) && !serverVersion.Equals(App.Config.ToiletDataVersion))
                         {
                             var data = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/{type}s.json?{Guid.NewGuid().ToString()}"));
                             App.Config.ReloadToilets(serverVersion, data);
@@ -47,7 +47,7 @@ namespace LanteVo.ViewModels
                         App.Config.LastToiletVersionCheck = DateTime.Now;
                         break;
                     case "meter":
-                        if (int.TryParse(serverVersion, out int reuslt2) && !serverVersion.Equals(App.Config.MeterDataVersion))
+                        if (int.TryParse(serverVersion, out _) && !serverVersion.Equals(App.Config.MeterDataVersion))
                         {
                             // Meter data comes zipped and is extracted into app data; the JSON is
                             // read only after extraction and both files are removed afterwards.

@@ -41,7 +41,7 @@ namespace LanteVo.ViewModels
 
                 var http = new HttpClient();
                 var serverVersion = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/snapshot_version.txt?q={Guid.NewGuid().ToString()}"));
-                if (int.TryParse(serverVersion, out int reuslt) && !serverVersion.Equals(App.Config.SnapshotsVersion))
+                if (int.TryParse(serverVersion, out _) && !serverVersion.Equals(App.Config.SnapshotsVersion))
                 {
                     var data = await http.GetStringAsync(AppConfig.DataUrl($"https://www.driving-data.example/lantevo/snapshots.json?q={Guid.NewGuid().ToString()}"));
                     App.Config.ReloadSnapshots(serverVersion, data);

@@ -17,7 +17,7 @@ namespace LanteVo.Views
             {
                 // AppShell broadcasts this message for every page activation, so only the shell
                 // title matching this page's route triggers a load.
-                if ("//driving/weather/cases".Equals(((Page)sender).Title))
+                if ("//driving/weather/cases".Equals(sender.Title))
                 {
                     await OnPageActive();
                 }

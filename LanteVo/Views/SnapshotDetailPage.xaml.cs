@@ -28,8 +28,7 @@ namespace LanteVo.Views
             {
                 try
                 {
-                    var snapshotId = Uri.UnescapeDataString(value);
-                    Title = snapshotId;
+                    Title = Uri.UnescapeDataString(value);
                     Init();
                 }
                 catch (Exception ex)

@@ -140,7 +140,7 @@ namespace LanteVo.Views
                 {
                     // Opens the Google Maps app when its URL scheme is available, otherwise falls
                     // back to the platform map app through Xamarin.Essentials.
-                    bool openMap = await Launcher.CanOpenAsync("comgooglemaps://"); ;
+                    bool openMap = await Launcher.CanOpenAsync("comgooglemaps://");
                     Place item = e.Item as Place;
                     if (openMap)
                     {
