@@ -1,13 +1,11 @@
-#pragma warning disable 1591
-
 namespace LanteVo.Views {
     using System;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class SettingPage : global::Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SettingPage : ContentPage {
         
         int versionclick = 0;
         
@@ -15,7 +13,7 @@ namespace LanteVo.Views {
             this.InitializeComponent();
             // Runs once at construction, so the version label is not rebuilt when the language
             // changes later.
-            this.lblVersion.Text = string.Format("{0} v{1}", Resx.AppResources.APPNAME, Xamarin.Forms.DependencyService.Get<LanteVo.DependencyServices.IAppVersion>().GetVersion());
+            this.lblVersion.Text = string.Format("{0} v{1}", Resx.AppResources.APPNAME, DependencyService.Get<DependencyServices.IAppVersion>().GetVersion());
         }
         
         private void BtnLang_Clicked(object sender, EventArgs e) {
@@ -57,7 +55,7 @@ namespace LanteVo.Views {
         /// Fires the reset only on every third tap (3, 6, 9...); the counter is never reset, so
         /// taps between resets keep counting toward the next multiple of three.
         /// </summary>
-        async void LblVersion_OnClicked(object sender, System.EventArgs e)
+        async void LblVersion_OnClicked(object sender, EventArgs e)
         {
             try{
                 this.versionclick++;
@@ -79,12 +77,10 @@ namespace LanteVo.Views {
 
                 // The install ID is read only after the config is cleared; any failure here or
                 // above is swallowed, and the reset is not rolled back.
-                var did = await Microsoft.AppCenter.AppCenter.GetInstallIdAsync();
-                MessageBox.Toast(did.ToString());
+                var installId = await Microsoft.AppCenter.AppCenter.GetInstallIdAsync();
+                MessageBox.Toast(installId.ToString());
             }catch(Exception){
             }
         }
     }
 }
-
-#pragma warning restore 1591
